@@ -3,14 +3,8 @@
 using System;
 using BririDex.Shared.Core.Diagnostics;
 using BririDex.Shared.Core.Utilities;
-using Android.App;
 using Android.Content;
-using Android.OS;
-using Android.Runtime;
-using Android.Views;
-using Android.Widget;
 using Android.Media;
-using Android.Locations;
 
 using Xamarin.Geolocation;
 using Timer = System.Timers.Timer;
