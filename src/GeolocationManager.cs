@@ -1,6 +1,7 @@
 #region Using
 
 using System;
+using System.Runtime.CompilerServices;
 using BririDex.Shared.Core.Diagnostics;
 using BririDex.Shared.Core.Utilities;
 using Android.Content;
@@ -201,8 +202,10 @@ namespace BririDex.Shared.Core.Geolocation.XamarinMobile
 		}
 
 		/// <summary>
-		/// Always stops the old timer first, so at most one timeout is ever pending.
+		/// Always stops the old timer first, so at most one timeout is ever pending; synchronized with
+		/// StopTimer and OnTimedEvent, which run on other threads.
 		/// </summary>
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		protected bool StartTimer(int iTimeout) {
 			bool success									= false;
 
@@ -227,6 +230,7 @@ namespace BririDex.Shared.Core.Geolocation.XamarinMobile
 			return success;
 		}
 
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		protected void StopTimer() {
 			Logger.Trace ("[GeolocationManager:StopTimer]");
 
@@ -238,12 +242,14 @@ namespace BririDex.Shared.Core.Geolocation.XamarinMobile
 		}
 
 		/// <summary>
-		/// Runs on a thread-pool thread, not the UI thread.
+		/// Runs on a thread-pool thread, not the UI thread; a timer that has since been replaced or
+		/// stopped no longer stops listening.
 		/// </summary>
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		private void OnTimedEvent (Object source, System.Timers.ElapsedEventArgs e) {
 			Logger.Trace ("[GeolocationManager:OnTimedEvent] Expired=" + e.SignalTime);
 
-			if (m_oGeoLocator != null) {
+			if (m_oGeoLocator != null && source == m_oTimer) {
 				Logger.Trace ("[GeolocationManager:OnTimedEvent] Stop listening");
 				StopListening ();
 			}
@@ -286,11 +292,10 @@ namespace BririDex.Shared.Core.Geolocation.XamarinMobile
 			Logger.Trace ("[GeolocationManager:PlayBeep]");
 			try
 			{
-				// Disposing right after StartTone does not wait out the 500 ms tone.
-				using (ToneGenerator tg = new ToneGenerator (Android.Media.Stream.Notification, 70))
-				{
-					tg.StartTone (Tone.Dtmf9, 500); 	
-				}
+				// Released only once the 500 ms tone has played out, as releasing it stops the tone.
+				ToneGenerator tg = new ToneGenerator (Android.Media.Stream.Notification, 70);
+				tg.StartTone (Tone.Dtmf9, 500);
+				System.Threading.Tasks.Task.Delay (500).ContinueWith (oTask => tg.Dispose ());
 			} 
 			catch (Exception e)
 			{

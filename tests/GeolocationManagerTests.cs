@@ -153,8 +153,11 @@ namespace Tests
 		}
 
 		[Fact]
-		public void PlayBeepPlaysDtmf9OnTheNotificationStream() {
-			Assert.Contains ("Tone=Dtmf9 Stream=Notification Volume=70 DurationMs=500", ReadConsole (GeolocationManager.PlayBeep));
+		public void PlayBeepPlaysDtmf9OnTheNotificationStreamUntilItEnds() {
+			string sTrace	= ReadConsole (() => { GeolocationManager.PlayBeep (); Thread.Sleep (1500); });
+			Assert.Contains ("Tone=Dtmf9 Stream=Notification Volume=70 DurationMs=500", sTrace);
+			// Releasing the generator stops the tone; the timer may run a few ms short of its 500.
+			Assert.InRange (int.Parse (Regex.Match (sTrace, @"Released after (\d+) ms").Groups[1].Value), 490, 1400);
 		}
 	}
 }
