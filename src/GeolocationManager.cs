@@ -135,7 +135,7 @@ namespace BririDex.Shared.Core.Geolocation.XamarinMobile
 						// provider delivers is passed on.
 						m_oGeoLocator.StartListening(
 							(int)this.MinimumTimeForPositionChanged.TotalMilliseconds,
-							(double)this.MinimumDistanceForPositionChanged);					
+							this.MinimumDistanceForPositionChanged);					
 						
 						Logger.Trace ("[GeolocationManager:StartListening] Started Listening!");
 					}
